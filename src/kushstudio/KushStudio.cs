@@ -92,8 +92,8 @@ internal sealed class Splash : Form
 
         for (int i = 0; i < 5; i++)
         {
-            double y = ms / 1000.0 * 6.283 - i * 0.75;
-            int ty = 70 - (int)(Math.Max(0, Math.Sin(y)) * 18);
+            double phase = ms / 1000.0 * 6.283 - i * 0.75;
+            int ty = 70 - (int)(Math.Max(0, Math.Sin(phase)) * 18);
             int tx = W / 2 - 80 + i * 34;
             using (SolidBrush b = new SolidBrush(Cubes[i])) g.FillRectangle(b, tx, ty, 24, 24);
             using (Pen ink = new Pen(Color.FromArgb(7, 5, 11), 4)) g.DrawRectangle(ink, tx, ty, 24, 24);
