@@ -90,7 +90,7 @@ internal sealed class Splash : Form
 
         using (Pen ink = new Pen(Color.FromArgb(7, 5, 11), 6)) g.DrawRectangle(ink, 3, 3, W - 6, H - 6);
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < Cubes.Length; i++)
         {
             double phase = ms / 1000.0 * 6.283 - i * 0.75;
             int ty = 70 - (int)(Math.Max(0, Math.Sin(phase)) * 18);
@@ -125,7 +125,7 @@ internal sealed class Splash : Form
 
         using (Font small = new Font("Consolas", 10))
         using (SolidBrush mute = new SolidBrush(Color.FromArgb(168, 152, 191)))
-            g.DrawString(Tips[Math.Min(3, (int)(ratio * 4))], small, mute, new RectangleF(0, 256, W, 20), center);
+            g.DrawString(Tips[Math.Min(Tips.Length - 1, (int)(ratio * Tips.Length))], small, mute, new RectangleF(0, 256, W, 20), center);
     }
 
     private void Launch()
